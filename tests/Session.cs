@@ -24,7 +24,7 @@ namespace Celeste.Mod.EvneLio.Tests
         private volatile bool pixelWanted;
 
         public readonly List<ExtendedButtonState> States = new List<ExtendedButtonState>();
-        public Color Pixel { get; private set; }
+        private Color pixel;
 
         public void Play(Action script)
         {
@@ -61,7 +61,7 @@ namespace Celeste.Mod.EvneLio.Tests
             {
                 var data = new Color[1];
                 GraphicsDevice.GetBackBufferData(new Rectangle(pixelToRead.X, pixelToRead.Y, 1, 1), data, 0, 1);
-                Pixel = data[0];
+                pixel = data[0];
                 pixelWanted = false;
             }
             frames++;
@@ -85,7 +85,7 @@ namespace Celeste.Mod.EvneLio.Tests
             pixelWanted = true;
             while (pixelWanted)
                 Frames(1);
-            return Pixel;
+            return pixel;
         }
 
         public void MoveTo(int x, int y)
