@@ -16,6 +16,12 @@ namespace Celeste.Mod.EvneLio.UIComponents
         public abstract void Update(); // 更新方法
 
         public abstract void Draw(SpriteBatch spriteBatch); // 绘制方法
+
+        // Moves the whole control: Position and the rectangles it draws and hit-tests with.
+        protected internal virtual void Offset(Vector2 offset)
+        {
+            Position += offset;
+        }
     }
 
     public class Canvas : UIComponent
@@ -41,10 +47,21 @@ namespace Celeste.Mod.EvneLio.UIComponents
         
         public void AddItem(UIComponent item)
         {
-            // Only Position is shifted, so adding the same item twice shifts it twice. Adding an
-            // item to a second canvas also shifts it again.
-            item.Position += Position; // 画布内元素的相对于舞台的位置是画布左上角加上自己的相对位置
+            // The whole item is shifted, with the rectangles it draws and hit-tests with, so adding
+            // the same item twice shifts it twice. Adding an item to a second canvas also shifts it
+            // again.
+            item.Offset(Position); // 画布内元素的相对于舞台的位置是画布左上角加上自己的相对位置
             AllComponents.Add(item);
+        }
+
+        protected internal override void Offset(Vector2 offset)
+        {
+            base.Offset(offset);
+            Bounds = new Rectangle(Bounds.X + (int)offset.X, Bounds.Y + (int)offset.Y, Bounds.Width, Bounds.Height);
+            foreach (var item in AllComponents)
+            {
+                item.Offset(offset);
+            }
         }
 
         public override void Update()
@@ -199,6 +216,12 @@ namespace Celeste.Mod.EvneLio.UIComponents
             TextActiveColor = textActiveColor;
         }
 
+        protected internal override void Offset(Vector2 offset)
+        {
+            base.Offset(offset);
+            Bounds = new Rectangle(Bounds.X + (int)offset.X, Bounds.Y + (int)offset.Y, Bounds.Width, Bounds.Height);
+        }
+
 
         private void HandleKeyboardInput()
         {
@@ -317,7 +340,7 @@ namespace Celeste.Mod.EvneLio.UIComponents
                     IsFocused = true;
                     // 重置光标闪烁计时器
                     cursorBlinkTimer = 0f;
-                    cursorVisible = !cursorVisible;
+                    cursorVisible = true;
                 }
             }
             else
@@ -347,7 +370,8 @@ namespace Celeste.Mod.EvneLio.UIComponents
                 // The 5 px draw inset is not subtracted here.
                 Vector2 mousePosition = new Vector2(mouseState.X - Bounds.X + ScrollOffset, 0); // 转换为文本框的本地坐标
                 // The first index whose prefix width reaches the mouse X wins. A click past the
-                // end of the text leaves CursorPosition unchanged.
+                // end of the text puts the cursor at the end.
+                CursorPosition = Text.Length;
                 for (int i = 0; i <= Text.Length; i++)
                 {
                     Vector2 textSizeAtIndex = ActiveFont.Measure(Text.Substring(0, i));
@@ -486,6 +510,13 @@ namespace Celeste.Mod.EvneLio.UIComponents
             this.TextBaseColor = TextBaseColor;
             this.TextHoverColor = TextHoverColor;
             this.TextSelectedColor = TextSelectedColor;
+        }
+
+        protected internal override void Offset(Vector2 offset)
+        {
+            base.Offset(offset);
+            buttonBounds.Offset((int)offset.X, (int)offset.Y);
+            listBounds.Offset((int)offset.X, (int)offset.Y);
         }
 
         public override void Update()
@@ -676,6 +707,14 @@ namespace Celeste.Mod.EvneLio.UIComponents
             this.knobColor = knobColor;
         }
 
+        protected internal override void Offset(Vector2 offset)
+        {
+            base.Offset(offset);
+            sliderRectangle.Offset((int)offset.X, (int)offset.Y);
+            knob_leftup_corner += offset;
+            AdjustKonbRectangle(currentValue);
+        }
+
         private void AdjustKonbRectangle(float current_value)
         {
             currentValue = current_value;
@@ -801,6 +840,14 @@ namespace Celeste.Mod.EvneLio.UIComponents
         {
             planeColor = sliderColor;
             this.knobColor = knobColor;
+        }
+
+        protected internal override void Offset(Vector2 offset)
+        {
+            base.Offset(offset);
+            planeRectangle.Offset((int)offset.X, (int)offset.Y);
+            knob_leftup_corner += offset;
+            AdjustKonbRectangle(currentValue);
         }
 
         public override void Update()

@@ -40,17 +40,26 @@ namespace Celeste.Mod.EvneLio.Tests
             var session = new Session();
             var inner = new Canvas(new Rectangle(600, 450, 150, 100), Color.Red);
             var probe = new Probe { Position = new Vector2(10, 20) };
+            var slider = new FloatSlider(new Rectangle(10, 60, 100, 10), new Vector2(4, 10), 0, 10, 0);
             inner.AddItem(probe);
+            inner.AddItem(slider); // track drawn and dragged at (610, 510, 100, 10)
             session.Canvas.AddItem(inner);
-            Color innerPixel = default, outerPixel = default;
+            Color innerPixel = default, outerPixel = default, trackPixel = default;
             session.Play(() =>
             {
                 innerPixel = session.ReadPixel(700, 500);
                 outerPixel = session.ReadPixel(20, 580);
+                session.MoveTo(620, 515);
+                session.Press();
+                session.MoveTo(660, 515);
+                session.Release();
+                trackPixel = session.ReadPixel(700, 515);
             });
             Assert.Equal(new Vector2(610, 470), probe.Position);
             Assert.Equal(Color.Red, innerPixel);
             Assert.Equal(Color.DarkBlue, outerPixel);
+            Assert.Equal(5f, slider.CurrentValue);
+            Assert.Equal(Color.SkyBlue, trackPixel);
             Assert.True(probe.Updates > 0 && probe.Draws > 0);
         }
 
