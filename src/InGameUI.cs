@@ -690,7 +690,7 @@ namespace Celeste.Mod.EvneLio.UIComponents
             // 维护最大最小值
             this.minValue = Math.Min(minValue, maxValue);
             this.maxValue = Math.Max(minValue, maxValue);
-            // Equal bounds are widened by 2 so the normalising division in AdjustKonbRectangle
+            // Equal bounds are widened by 2 so the normalising division in AdjustKnobRectangle
             // never divides by zero.
             if (this.maxValue == this.minValue)
                 this.maxValue += 2;
@@ -698,7 +698,7 @@ namespace Celeste.Mod.EvneLio.UIComponents
             // 维护当前值有效性
             this.currentValue = Math.Clamp(currentValue, this.minValue, this.maxValue);
 
-            AdjustKonbRectangle(this.currentValue);
+            AdjustKnobRectangle(this.currentValue);
         }
 
         public void ChangeColor(Color sliderColor, Color knobColor)
@@ -712,10 +712,10 @@ namespace Celeste.Mod.EvneLio.UIComponents
             base.Offset(offset);
             sliderRectangle.Offset((int)offset.X, (int)offset.Y);
             knob_leftup_corner += offset;
-            AdjustKonbRectangle(currentValue);
+            AdjustKnobRectangle(currentValue);
         }
 
-        private void AdjustKonbRectangle(float current_value)
+        private void AdjustKnobRectangle(float current_value)
         {
             currentValue = current_value;
             float normalized = (currentValue - minValue) / (maxValue - minValue); // [0, 1]映射值
@@ -758,7 +758,7 @@ namespace Celeste.Mod.EvneLio.UIComponents
                 // For example, with min 0 and max 10, a mouse 50 px into a 200 px track gives 0.25
                 // * 10 + 0 = 2.5.
                 currentValue = NormalPos * (maxValue - minValue) + minValue;
-                AdjustKonbRectangle(currentValue);
+                AdjustKnobRectangle(currentValue);
             }
         }
 
@@ -809,7 +809,7 @@ namespace Celeste.Mod.EvneLio.UIComponents
             float maxValue_y = Math.Max(minValue.Y, maxValue.Y);
 
             // Each axis is widened separately when its bounds are equal, which avoids a zero
-            // divisor in AdjustKonbRectangle.
+            // divisor in AdjustKnobRectangle.
             if (minValue_x == maxValue_x) maxValue_x += 2;
             if (minValue_y == maxValue_y) maxValue_y += 2;
 
@@ -821,10 +821,10 @@ namespace Celeste.Mod.EvneLio.UIComponents
 
             // The knob is centred on the plane's top-left corner at minValue on both axes.
             this.knob_leftup_corner = new Vector2(planeRectangle.X - knobSize.X / 2, planeRectangle.Y - knobSize.Y / 2);
-            AdjustKonbRectangle(this.currentValue);
+            AdjustKnobRectangle(this.currentValue);
         }
 
-        private void AdjustKonbRectangle(Vector2 current_value)
+        private void AdjustKnobRectangle(Vector2 current_value)
         {
             currentValue = current_value;
             float normalized_x = (currentValue - minValue).X / (maxValue - minValue).X; // [0, 1]映射值
@@ -847,7 +847,7 @@ namespace Celeste.Mod.EvneLio.UIComponents
             base.Offset(offset);
             planeRectangle.Offset((int)offset.X, (int)offset.Y);
             knob_leftup_corner += offset;
-            AdjustKonbRectangle(currentValue);
+            AdjustKnobRectangle(currentValue);
         }
 
         public override void Update()
@@ -883,7 +883,7 @@ namespace Celeste.Mod.EvneLio.UIComponents
 
                 float currentValue_x = NormalPos_x * (maxValue - minValue).X + minValue.X;
                 float currentValue_y = NormalPos_y * (maxValue - minValue).Y + minValue.Y;
-                AdjustKonbRectangle(new Vector2(currentValue_x, currentValue_y));
+                AdjustKnobRectangle(new Vector2(currentValue_x, currentValue_y));
             }
         }
 
