@@ -721,9 +721,9 @@ namespace Celeste.Mod.EvneLio.UIComponents
             float normalized = (currentValue - minValue) / (maxValue - minValue); // [0, 1]映射值
             // For example, a track at (100, 50, 200, 40) with a 20x60 knob gives a corner of (90,
             // 40). A value of 5 in 0..10 moves the knob's left to 190.
-            Vector2 knobMidPoint = knob_leftup_corner + new Vector2(normalized * sliderRectangle.Width, 0);
-            knobRectangle.X = (int)knobMidPoint.X;
-            knobRectangle.Y = (int)knobMidPoint.Y;
+            Vector2 knobCorner = knob_leftup_corner + new Vector2(normalized * sliderRectangle.Width, 0);
+            knobRectangle.X = (int)knobCorner.X;
+            knobRectangle.Y = (int)knobCorner.Y;
         }
 
         public override void Update()
@@ -831,9 +831,9 @@ namespace Celeste.Mod.EvneLio.UIComponents
             float normalized_y = (currentValue - minValue).Y / (maxValue - minValue).Y; // [0, 1]映射值
             // Normalised X and Y scale by the plane's width and height. The maximum on both axes
             // puts the knob's centre at the bottom-right corner.
-            Vector2 knobMidPoint = knob_leftup_corner + new Vector2(normalized_x * planeRectangle.Width, normalized_y * planeRectangle.Height);
-            knobRectangle.X = (int)knobMidPoint.X;
-            knobRectangle.Y = (int)knobMidPoint.Y;
+            Vector2 knobCorner = knob_leftup_corner + new Vector2(normalized_x * planeRectangle.Width, normalized_y * planeRectangle.Height);
+            knobRectangle.X = (int)knobCorner.X;
+            knobRectangle.Y = (int)knobCorner.Y;
         }
 
         public void ChangeColor(Color sliderColor, Color knobColor)
