@@ -10,7 +10,7 @@ namespace Celeste.Mod.EvneLio.Tests
     // Coordinates are the example's: TextBox (50, 50, 300, 40); ListBox button (50, 150, 200, 30)
     // with rows None, Red, Green, Blue below it; FloatSlider (450, 60, 200, 20) over 0..10;
     // PlaneSlider (450, 200, 200, 200) over 0..10 on both axes. (20, 580) is bare canvas.
-    public class JobTests
+    public class ControlTests
     {
         [Fact]
         public void ButtonState_IsPressedWhileHeld_MouseUpForOneFrame_ThenNone()
